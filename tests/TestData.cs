@@ -30,8 +30,7 @@ namespace RestoreOwners.Tests
 
         public static object Call(object target, string method, params object[] args)
         {
-            var type = target as Type ?? target.GetType();
-            return type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).Invoke(target is Type ? null : target, args);
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }
 
         public static T Field<T>(object target, string name)
