@@ -435,9 +435,10 @@ namespace RestoreOwners
 
                 archiveLabel.Text = string.Format("Archive Store: '{0}'", progress.CurrentArchiveStoreName);
 
-                // Maximum is set before Value; a Value above Maximum makes ProgressBar throw,
-                // which the catch below turns into an error dialog.
-                archiveProgress.Maximum = (int)progress.CurrentTotalEmails;
+                // Maximum is set before Value and is raised to the processed count when more emails
+                // were paged than the total read before, since a Value above Maximum makes
+                // ProgressBar throw.
+                archiveProgress.Maximum = (int)Math.Max(progress.CurrentTotalEmails, progress.CurrentProcessedEmails);
                 archiveProgress.Value = (int)progress.CurrentProcessedEmails;
                 archiveProcess.Text = string.Format("Emails Processed: {0} / {1}", progress.CurrentProcessedEmails, progress.CurrentTotalEmails);
 

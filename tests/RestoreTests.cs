@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using Xunit;
 
@@ -49,6 +50,25 @@ namespace RestoreOwners.Tests
             Assert.Equal(new Dictionary<string, int> { { "One", 2 }, { "Two", 3 } }, args.Result);
             Assert.Equal(new[] { "CORP\\a From true", "CORP\\b To true", "CORP\\c Cc false" }, Owners(file, "1"));
             Assert.Equal(new[] { "CORP\\a Sender false", "CORP\\b Bcc false", "CORP\\c From true" }, Owners(file, "2"));
+        }
+
+        [Fact]
+        public void MoreEmailsProcessedThanTheStoreTotalFillTheBarWithoutAnErrorBox()
+        {
+            TestData.Use(Data);
+            using (var form = new MainForm())
+            using (var boxCloser = new Timer { Interval = 500 })
+            {
+                form.Show();
+                var boxes = 0;
+                boxCloser.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != form).ToList().ForEach(f => { boxes++; f.Close(); });
+                boxCloser.Start();
+                var progress = new Progress { MaxArchiveStores = 1, CurrentArchiveStoreName = "One", CurrentTotalEmails = 1000, CurrentProcessedEmails = 1200 };
+                TestData.Call(form, "restoringWorker_ProgressChanged", null, new ProgressChangedEventArgs(0, progress));
+
+                Assert.Equal(0, boxes);
+                Assert.Equal(1200, TestData.Field<ProgressBar>(form, "archiveProgress").Value);
+            }
         }
 
         [Fact]
