@@ -353,6 +353,11 @@ namespace RestoreOwners
                                     var userGuid = users[0].Guid;
                                     var userName = users[0].Name;
 
+                                    // A user found under two addresses of one message is added
+                                    // once, for the first of them.
+                                    if (archivedEmail.Any(a => a.MsgId == email.MessageId && a.Owner.Name.Equals(userGuid)))
+                                        continue;
+
                                     if (email.OwnerCollection != null && email.OwnerCollection.Length > 0)
                                     {
                                         // Skips an address whose first matching directory user is
