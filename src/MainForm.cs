@@ -254,8 +254,8 @@ namespace RestoreOwners
             var AS = e.Argument as Database[];
             var worker = sender as BackgroundWorker;
 
-            // One Progress instance is reused and passed with every report, so the UI reads
-            // whatever values it holds when the handler runs.
+            // One Progress instance is updated here and a copy of it is passed with every report,
+            // so the UI reads the values as they were when the report was made.
             var progress = new Progress
             {
                 MaxArchiveStores = AS.Length,
@@ -298,14 +298,14 @@ namespace RestoreOwners
                 progress.CurrentTotalEmails = 0;
                 progress.CurrentProcessedEmails = 0;
 
-                worker.ReportProgress(0, progress);
+                worker.ReportProgress(0, progress.Clone());
 
                 var dal = dalEmailFactory.CreateConnection(archiveStoreGuid.ToString(), DataStoreOperation.Local);
                 // Read before paging so the per-store bar has its maximum; the cast assumes the
                 // total fits in an int.
                 progress.CurrentTotalEmails = (int)dal.GetTotalEmails();
 
-                worker.ReportProgress(0, progress);
+                worker.ReportProgress(0, progress.Clone());
 
                 while (true)
                 {
@@ -402,11 +402,11 @@ namespace RestoreOwners
                     // Advances by batch size whether or not any owner was added, so the bar
                     // reaches the store total from GetTotalEmails only if the two counts agree.
                     progress.CurrentProcessedEmails += resultSet.NewMessages.Length;
-                    worker.ReportProgress(0, progress);
+                    worker.ReportProgress(0, progress.Clone());
                 }
 
                 progress.ProcessedArchiveStores++;
-                worker.ReportProgress(0, progress);
+                worker.ReportProgress(0, progress.Clone());
             }
 
             e.Result = result;
@@ -724,6 +724,11 @@ namespace RestoreOwners
         {
             get;
             set;
+        }
+
+        public Progress Clone()
+        {
+            return (Progress)MemberwiseClone();
         }
 
         public override string ToString()
