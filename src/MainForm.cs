@@ -156,14 +156,14 @@ namespace RestoreOwners
                 }
 
                 return retVal;
-            }).ContinueWith((manifest) =>
+            }).ContinueWith((task) =>
             {
                 detectDeletedButton.Text = "Detect Deleted";
                 WhileProcessingControls(true);
 
-                if (manifest.IsCompleted && !manifest.IsFaulted)
+                if (task.IsCompleted && !task.IsFaulted)
                 {
-                    if (manifest.Result)
+                    if (task.Result)
                     {
                         // Opens the file with its associated program through the shell.
                         Process.Start("DeletedListFile.txt");
@@ -173,11 +173,11 @@ namespace RestoreOwners
                         Helper.ShowInfo("No deleted users found.");
                     }
                 }
-                else if (manifest.Exception != null)
+                else if (task.Exception != null)
                 {
                     // Task failures arrive wrapped in an AggregateException; the first inner
                     // exception carries the real message.
-                    Exception ex = manifest.Exception;
+                    Exception ex = task.Exception;
                     if (ex.InnerException != null)
                         ex = ex.InnerException;
 
