@@ -101,9 +101,9 @@ namespace RestoreOwners
 
         private void detectDeletedButton_Click(object sender, EventArgs e)
         {
-            if (File.Exists("DeletedListFile.txt"))
+            if (File.Exists(Helper.DeletedListFile))
             {
-                File.Delete("DeletedListFile.txt");
+                File.Delete(Helper.DeletedListFile);
             }
             WhileProcessingControls(false);
             detectDeletedButton.Text = "Detecting...";
@@ -149,7 +149,7 @@ namespace RestoreOwners
                             retVal = true;
                             // Each missing user is appended as found, so the file was deleted at
                             // the start to drop results from a previous run.
-                            File.AppendAllText("DeletedListFile.txt", u.DisplayName + Environment.NewLine);
+                            File.AppendAllText(Helper.DeletedListFile, u.DisplayName + Environment.NewLine);
                         }
                     }
 
@@ -166,7 +166,7 @@ namespace RestoreOwners
                     if (task.Result)
                     {
                         // Opens the file with its associated program through the shell.
-                        Process.Start("DeletedListFile.txt");
+                        Process.Start(Helper.DeletedListFile);
                     }
                     else
                     {
